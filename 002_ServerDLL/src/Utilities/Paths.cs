@@ -1,0 +1,19 @@
+using System.Reflection;
+using System.IO;
+
+namespace ServerDLL.Utilities
+{
+    public class Paths
+    {
+        /// <summary>
+        /// Returns the directory of this assembly with a trailing backslash, e.g. C:\app\ for
+        /// C:\app\Server.dll.
+        /// </summary>
+        public static string GetCurrent()
+        {
+            string executable = Assembly.GetExecutingAssembly().Location;
+            string path = Path.GetDirectoryName(executable) + "\\";
+            return path;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+#region Using Directives
+
+using Libs;
+using ServerDLL;
+
+#endregion
+
+namespace Zone
+{
+    internal class WorldHandlerMethods
+    {
+        #region Static
+
+        #region Methods
+
+        public static void RequestZoneAssign(InterClient conn, InterPacket pkt)
+        {
+            conn.IsAuthenticated = true;
+
+            var response = new InterPacket(InterHeader.AssignZone);
+            response.WriteByte(Info.In.ID);
+
+            conn.Send(response);
+        }
+
+        public static void SendZoneInfo(InterClient conn, InterPacket pkt)
+        {
+            if (!conn.IsAuthenticated)
+            {
+                conn.Disconnect();
+                return;
+            }
+
+            var num = Info.In.ID;
+
+            var response = new InterPacket(InterHeader.AssignZoneConfirmed);
+            response.WriteString(Info.In.ZoneIP, 16);
+            response.Write(Info.In.ZonePort);
+            conn.Send(response);
+
+            CIO.SetTitle("Zone [{0}]", num);
+        }
+
+        public static void StoreCharacterTransfer(InterClient conn, InterPacket pkt)
+        {
+            if (!conn.IsAuthenticated)
+            {
+                conn.Disconnect();
+                return;
+            }
+
+            var accID = pkt.ReadUInt();
+            var username = pkt.ReadString(18);
+            var name = pkt.ReadString(16);
+            var sessID = pkt.ReadUShort();
+
+            TransferCharacters.In.Add(accID, username, name, sessID);
+        }
+
+        public static void Disconnect(InterClient conn, InterPacket pkt)
+        {
+            CIO.Write(CType.Error, "Zone already assigned");
+            conn.Disconnect();
+        }
+        #endregion
+
+        #endregion
+    }
+}
