@@ -48,7 +48,7 @@ namespace Libs
             // same key seeds the decryptor for this connection.
             ushort key = Tool.RandomUInt16(498);
             Decryptor = new XOR(key);
-            FiestaPacket pkt = new FiestaPacket(SOPCode.ConnectHandshake);
+            FiestaPacket pkt = new FiestaPacket(SOPCode.XorPosition);
             pkt.Write(key);
             Send(pkt);
         }
