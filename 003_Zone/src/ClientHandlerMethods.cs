@@ -32,7 +32,7 @@ namespace Zone
             }
 
 
-            var success = CharacterDB.In.TryGetCharacter(ref character, charInfo.AccountID, charInfo.Name);
+            var success = CharacterDB.In.TryGetCharacter(out character, charInfo.AccountID, charInfo.Name);
             if (success)
                 success = CharacterDB.In.TryGetEquipment(character);
 
@@ -44,7 +44,7 @@ namespace Zone
             }
             else if (genuineVerification != genuineVerification)
             {
-                SendZoneError(cln, ZoneError.InvalidPassword);
+                SendZoneError(cln, ZoneError.Manipulated);
                 return;
             }
 
@@ -54,12 +54,12 @@ namespace Zone
             cln.Username = charInfo.Username;
             cln.AccountID = charInfo.AccountID;
 
-            var wPkt = new InterPacket(InterHeader.VerifyClient);
+            var wPkt = new InterPacket(InterHeader.CharTransferSuccess);
             wPkt.Write(cln.AccountID);
             wPkt.WriteByte(character.Slot);
             WorldConnection.In.Send(wPkt);
 
-            var zpkt = new FiestaPacket(SOPCode._CharInfo);
+            var zpkt = new FiestaPacket(SOPCode.CharacterInfo);
             zpkt.Write((uint)character.ID);
             zpkt.WriteString(character.Name, 21);
             zpkt.WriteByte(character.Level);
@@ -71,7 +71,7 @@ namespace Zone
             zpkt.Fill(18);
             cln.Send(zpkt);
 
-            zpkt = new FiestaPacket(SOPCode.CharDesc);
+            zpkt = new FiestaPacket(SOPCode.CharacterShape);
             zpkt.WriteByte(character.ClassGender);
             zpkt.WriteByte(character.Hair);
             zpkt.WriteByte(character.HairColor);
@@ -89,7 +89,7 @@ namespace Zone
 
         public static void SendUnkPacket01_02_03_04(FiestaClient cln, FiestaPacket pkt)
         {
-            var p = new FiestaPacket(SOPCode.UnkPacket0201);
+            var p = new FiestaPacket(SOPCode.QuestList);
             p.WriteHex("02 18 0B 00 01 02");
             p.WriteHex("03 00 06 DA 3A CF 55 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00");
             p.WriteHex("08 00 06 AE 3E CF 55 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00");

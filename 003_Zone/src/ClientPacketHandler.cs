@@ -16,8 +16,8 @@ namespace Zone
 
         private void LoadMethods()
         {
-            AddMethod(COPCode.ConfirmVerificationInfo, ClientHandlerMethods.ConfirmVerificationInfo);
-            AddMethod(COPCode.Disconnect, ClientHandlerMethods.Disconnect);
+            AddMethod(COPCode.VerificationInfo, ClientHandlerMethods.ConfirmVerificationInfo);
+            AddMethod(COPCode.ExitZone, ClientHandlerMethods.Disconnect);
         }
     }
 }

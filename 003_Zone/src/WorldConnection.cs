@@ -117,7 +117,7 @@ namespace Zone
 
         public void RequestAuthentication()
         {
-            var p = new InterPacket(InterHeader.VerifyLogin);
+            var p = new InterPacket(InterHeader.Auth);
             p.WriteString(Info.In.Token);
             Send(p);
         }

@@ -17,7 +17,7 @@ namespace Zone
         {
             conn.IsAuthenticated = true;
 
-            var response = new InterPacket(InterHeader.AssignZone);
+            var response = new InterPacket(InterHeader.Assign);
             response.WriteByte(Info.In.ID);
 
             conn.Send(response);
@@ -33,7 +33,7 @@ namespace Zone
 
             var num = Info.In.ID;
 
-            var response = new InterPacket(InterHeader.AssignZoneConfirmed);
+            var response = new InterPacket(InterHeader.ServerInfo);
             response.WriteString(Info.In.ZoneIP, 16);
             response.Write(Info.In.ZonePort);
             conn.Send(response);

@@ -18,10 +18,10 @@ namespace Zone
 
         private void LoadMethods()
         {
-            AddMethod(InterHeader.Authenticated, WorldHandlerMethods.RequestZoneAssign);
-            AddMethod(InterHeader.ZoneAssigned, WorldHandlerMethods.SendZoneInfo);
-            AddMethod(InterHeader.Disconnect, WorldHandlerMethods.Disconnect);
-            AddMethod(InterHeader.CharTransfer, WorldHandlerMethods.StoreCharacterTransfer);
+            AddMethod(InterHeader.AuthSuccess, WorldHandlerMethods.RequestZoneAssign);
+            AddMethod(InterHeader.AssignSuccess, WorldHandlerMethods.SendZoneInfo);
+            AddMethod(InterHeader.AssignFail, WorldHandlerMethods.Disconnect);
+            AddMethod(InterHeader.CharacterTransfer, WorldHandlerMethods.StoreCharacterTransfer);
         }
     }
 }
