@@ -57,6 +57,10 @@ namespace Libs
                         Console.ForegroundColor = ConsoleColor.Cyan;
                         Console.Write("System > ");
                         break;
+                    case CType.Debug:
+                        Console.ForegroundColor = ConsoleColor.Magenta;
+                        Console.Write("Debug > ");
+                        break;
                 }
                 // The message text is always dark gray; only the prefix carries the level colour.
                 Console.ForegroundColor = ConsoleColor.DarkGray;
