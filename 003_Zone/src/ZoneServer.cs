@@ -23,6 +23,7 @@ namespace Zone
 
             CharacterDB.In = new CharacterDB(Info.In.SqlHost, Info.In.SqlPort, Info.In.SqlDB, Info.In.SqlUser,
                 Info.In.SqlPass);
+            TransferCharacters.In = new TransferCharacters();
             zoneListener = new ZoneListener(Info.In.ZoneIP, Info.In.ZonePort, Info.In.BufferSize,
                 Info.In.ZoneQueueCapacity, Info.In.ZoneClientCapacity);
             WorldConnection.In = new WorldConnection(Info.In.BufferSize);
