@@ -21,7 +21,7 @@ namespace ServerDLL
 
         public bool IsListening;
         public Clients ClientList;
-        private string logDir = "Log\\";
+        private string logDir = "Log/";
 
         /// <summary>
         /// Creates the Log folder up front because Log writes there without creating it.

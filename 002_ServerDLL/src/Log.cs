@@ -33,7 +33,7 @@ namespace ServerDLL
         /// </summary>
         public static void Write(string cont)
         {
-            string FILEPATH = "Log\\";
+            string FILEPATH = "Log/";
             string text = FormatText(cont);
 
             WriteToFile(FILEPATH, text);
