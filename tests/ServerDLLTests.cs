@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+using ServerDLL;
+using Xunit;
+
+namespace Tests
+{
+    public class ServerDLLTests
+    {
+        internal static ushort FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return (ushort)port;
+        }
+
+        internal static bool WaitUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(100);
+            return done();
+        }
+
+        private static Client Connect(Listener listener, Action<Packet> received)
+        {
+            var cln = new Client(1024);
+            cln.PacketReceived += (c, pkt) => received(pkt);
+            Assert.True(cln.Connect("127.0.0.1", listener.Port));
+            cln.BeginReceive();
+            return cln;
+        }
+
+        [Fact]
+        public void Listener_AcceptsReceivesSendsAndLosesClients()
+        {
+            var listener = new Listener("127.0.0.1", FreePort(), 1024, 10, 5);
+            string atServer = null, atClient = null;
+            listener.ClientAccepted += cln => cln.BeginReceive();
+            listener.ClientPacketReceived += (cln, pkt) => { atServer = Converter.GetString(pkt.ToArray(), pkt.Length); cln.Send("pong"); };
+            var disconnected = 0;
+            listener.ClientDisconnected += cln => disconnected++;
+            listener.Listen();
+
+            var client = Connect(listener, pkt => atClient = Converter.GetString(pkt.ToArray(), pkt.Length));
+            Assert.True(WaitUntil(() => listener.ClientList.Count == 1));
+            client.Send("ping");
+            Assert.True(WaitUntil(() => atClient == "pong"));
+            Assert.Equal("ping", atServer);
+
+            client.Disconnect();
+            Assert.True(WaitUntil(() => disconnected == 1 && listener.ClientList.Count == 0));
+            listener.Stop();
+        }
+
+        [Fact]
+        public void Listener_RefusesClientsPastCapacity_AndDropsThemOnStop()
+        {
+            var listener = new Listener("127.0.0.1", FreePort(), 1024, 10, 1);
+            listener.Listen();
+            var first = Connect(listener, pkt => { });
+            var second = Connect(listener, pkt => { });
+            bool firstDropped = false, secondDropped = false;
+            first.Disconnected += cln => firstDropped = true;
+            second.Disconnected += cln => secondDropped = true;
+
+            Assert.True(WaitUntil(() => secondDropped));
+            Assert.False(firstDropped);
+            Assert.Equal(1, listener.ClientList.Count);
+
+            listener.Stop();
+            Assert.True(WaitUntil(() => firstDropped));
+            Assert.False(new Client(1024).Connect("127.0.0.1", listener.Port));
+
+            listener.Listen();
+            listener.Restart();
+            Assert.True(new Client(1024).Connect("127.0.0.1", listener.Port));
+            listener.Stop();
+        }
+
+        [Fact]
+        public void Log_AppendsToTheDailyFileInTheLogFolder()
+        {
+            var dir = Directory.CreateTempSubdirectory().FullName;
+            Directory.SetCurrentDirectory(dir);
+            new Listener("127.0.0.1", FreePort(), 1024, 10, 1);
+
+            Log.WriteLine("first");
+            Log.WriteLine("second");
+
+            var file = Path.Combine(dir, "Log", "Log_" + DateTime.Now.ToShortDateString().Replace("/", "_") + ".txt");
+            var lines = File.ReadAllLines(file);
+            Assert.EndsWith("] first", lines[0]);
+            Assert.EndsWith("] second", lines[1]);
+        }
+    }
+}
