@@ -11,12 +11,11 @@ namespace Stubs
 {
     internal class Program
     {
-        private static DateTime lastPacket;
-
         private static void Main(string[] args)
         {
             var client = new GameClient();
             var dropped = false;
+            var lastPacket = DateTime.Now;
             client.Disconnected += cln => dropped = true;
             client.PacketReceived += (cln, pkt) =>
             {
@@ -32,7 +31,6 @@ namespace Stubs
                 return;
             }
             client.BeginReceive();
-            lastPacket = DateTime.Now;
             while (!dropped && DateTime.Now - lastPacket < TimeSpan.FromSeconds(2))
                 Thread.Sleep(100);
 
