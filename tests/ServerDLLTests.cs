@@ -59,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Listener_RefusesClientsPastCapacity_AndDropsThemOnStop()
+        public void Listener_RefusesClientsPastCapacity_DropsThemOnStop_AndRestarts()
         {
             var listener = new Listener("127.0.0.1", FreePort(), 1024, 10, 1);
             listener.Listen();
