@@ -31,17 +31,9 @@ namespace Stubs
         private void WorldServer_ClientAccepted(Client cln)
         {
             var zone = new InterClient(cln, this.BufferSize);
-            zone.PacketReceived += Zone_PacketReceived;
+            zone.PacketReceived += (sender, pkt) => this.handler.Handle(sender, pkt);
             zone.Disconnected += Zone_Disconnected;
             zone.BeginReceive();
-        }
-
-        private void Zone_PacketReceived(InterClient zone, InterPacket pkt)
-        {
-            if (zone.IsAuthenticated || pkt.Header == InterHeader.Auth)
-                this.handler.Handle(zone, pkt);
-            else
-                zone.Disconnect();
         }
 
         private void Zone_Disconnected(InterClient zone)
