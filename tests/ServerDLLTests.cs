@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 
 using ServerDLL;
+using ServerDLL.Utilities;
 using Xunit;
 
 namespace Tests
@@ -84,7 +85,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Log_AppendsToTheDailyFileInTheLogFolder()
+        public void Log_AppendsToTheDailyFileInTheLogFolder_AndPathsGivesTheAssemblyFolder()
         {
             var dir = Directory.CreateTempSubdirectory().FullName;
             Directory.SetCurrentDirectory(dir);
@@ -97,6 +98,7 @@ namespace Tests
             var lines = File.ReadAllLines(file);
             Assert.EndsWith("] first", lines[0]);
             Assert.EndsWith("] second", lines[1]);
+            Assert.Equal(AppContext.BaseDirectory, Paths.GetCurrent());
         }
     }
 }

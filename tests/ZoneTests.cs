@@ -201,6 +201,11 @@ namespace Tests
         public void ClientsPastCapacity_AreRefused_UntilOneLeaves()
         {
             var port = this.StartZone(13, 1);
+            var quick = new GameClient();
+            Assert.True(quick.Connect("127.0.0.1", port));
+            quick.Disconnect();
+            this.WaitFor("has disconnected");
+
             ConcurrentQueue<string> first, second, third;
             var client = Connect(port, out first);
             Connect(port, out second);

@@ -125,13 +125,13 @@ namespace ServerDLL
                 {
                     Log.WriteLine("Max clients reached");
                     cln.Disconnect();
-                    // Skips OnClientAccepted and Add; the empty catch below absorbs it so
+                    // Skips Add and OnClientAccepted; the empty catch below absorbs it so
                     // accepting continues.
                     throw new Exception();
                 }
 
-                OnClientAccepted(cln);
                 ClientList.Add(cln);
+                OnClientAccepted(cln);
             }
             catch (ArgumentException)
             {

@@ -6,13 +6,13 @@ namespace ServerDLL.Utilities
     public class Paths
     {
         /// <summary>
-        /// Returns the directory of this assembly with a trailing backslash, e.g. C:\app\ for
-        /// C:\app\Server.dll.
+        /// Returns the directory of this assembly with a trailing separator, e.g. C:\app\ for
+        /// C:\app\Server.dll, or /app/ for /app/Server.dll.
         /// </summary>
         public static string GetCurrent()
         {
             string executable = Assembly.GetExecutingAssembly().Location;
-            string path = Path.GetDirectoryName(executable) + "\\";
+            string path = Path.GetDirectoryName(executable) + Path.DirectorySeparatorChar;
             return path;
         }
     }
