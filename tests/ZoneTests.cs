@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 
 using Libs;
+using MySql.Data.MySqlClient;
 using ServerDLL;
 using Stubs;
 using Xunit;
@@ -78,11 +79,21 @@ namespace Tests
             return client;
         }
 
-        private GameClient LogIn(byte id, uint accID, string name, out ConcurrentQueue<string> seen)
+        private GameClient LogIn(byte id, uint accID, string name, out ConcurrentQueue<string> seen, bool equipped = false)
         {
             var db = LibsTests.Db();
             db.DeleteCharacter(accID, 1);
             db.CreateCharacter(accID, new Character(name) { Slot = 1, Map = "Rou", MapX = 100, MapY = 200 });
+            if (equipped)
+                using (var conn = new MySqlConnection("Server=127.0.0.1;Database=Characters;Uid=zone;Pwd=zone"))
+                {
+                    conn.Open();
+                    var store = new MySqlCommand("INSERT INTO tEquipment (nCharID, nWeaponEquip, nHeadItem) SELECT nCharID, @weapon, @head FROM tCharacter WHERE nUserID = @accID AND nSlot = 1", conn);
+                    store.Parameters.AddWithValue("@weapon", 1201);
+                    store.Parameters.AddWithValue("@head", 1801);
+                    store.Parameters.AddWithValue("@accID", accID);
+                    store.ExecuteNonQuery();
+                }
             var port = this.StartZone(id, 10);
             this.WaitFor("Zone " + id + " is at");
             this.world.Transfer(accID, "user" + accID, name, (ushort)accID);
@@ -153,11 +164,11 @@ namespace Tests
         public void Login_SendsTheStoredCharacter_AndTellsTheWorld()
         {
             ConcurrentQueue<string> seen;
-            this.LogIn(6, 7701, "Alice", out seen);
+            this.LogIn(6, 7701, "Alice", out seen, true);
 
             this.WaitFor("Account 7701 came into zone 6 with slot 1");
             Assert.True(ServerDLLTests.WaitUntil(() => seen.Contains("0x1039")));
-            Assert.Contains(seen, line => line.EndsWith(", Alice, level 1, Rou at 100,200"));
+            Assert.Contains(seen, line => line.EndsWith(", Alice, level 1, equipment 255 255 1201" + string.Concat(Enumerable.Repeat(" 255", 15)) + " 1801 255, Rou at 100,200"));
         }
 
         [Fact]
@@ -181,6 +192,7 @@ namespace Tests
             ConcurrentQueue<string> seen;
             var client = this.LogIn(10, 7702, "Carol", out seen);
             this.WaitFor("Account 7702 came into zone 10");
+            Assert.True(ServerDLLTests.WaitUntil(() => seen.Any(line => line.Contains("equipment " + string.Join(" ", Enumerable.Repeat(255, 20)) + ","))));
 
             client.Send(COPCode.ExitZone, new Packet());
             this.WaitFor("user7702 has disconnected");

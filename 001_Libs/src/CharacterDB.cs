@@ -121,7 +121,37 @@ namespace Libs
 
         public bool TryGetEquipment(Character character)
         {
-            return true;
+            Dictionary<string, string> equipData;
+            var result = TryGetRow(out equipData, "pGetEquipment", "charID", character.ID);
+            // With no row the character keeps the default equipment it was created with.
+            if (equipData == null || equipData.Count < 1)
+                return result;
+
+            character.Equipments = new Equipment
+            {
+                FaceItem = ushort.Parse(equipData["nFaceItem"]),
+                PantItem = ushort.Parse(equipData["nPantItem"]),
+                WeaponEquip = ushort.Parse(equipData["nWeaponEquip"]),
+                ShirtItem = ushort.Parse(equipData["nShirtItem"]),
+                unk00 = ushort.Parse(equipData["nUnk00"]),
+                ShoeItem = ushort.Parse(equipData["nShoeItem"]),
+                BackItem = ushort.Parse(equipData["nBackItem"]),
+                MiniPet = ushort.Parse(equipData["nMiniPet"]),
+                unk01 = ushort.Parse(equipData["nUnk01"]),
+                unk02 = ushort.Parse(equipData["nUnk02"]),
+                unk03 = ushort.Parse(equipData["nUnk03"]),
+                unk04 = ushort.Parse(equipData["nUnk04"]),
+                unk05 = ushort.Parse(equipData["nUnk05"]),
+                unk06 = ushort.Parse(equipData["nUnk06"]),
+                unk07 = ushort.Parse(equipData["nUnk07"]),
+                unk08 = ushort.Parse(equipData["nUnk08"]),
+                unk09 = ushort.Parse(equipData["nUnk09"]),
+                FullBodyItem = ushort.Parse(equipData["nFullBodyItem"]),
+                HeadItem = ushort.Parse(equipData["nHeadItem"]),
+                unk10 = ushort.Parse(equipData["nUnk10"]),
+            };
+
+            return result;
         }
     }
 }

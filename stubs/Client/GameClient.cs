@@ -76,9 +76,9 @@ namespace Stubs
             var id = pkt.ReadUInt();
             var name = pkt.ReadString(21);
             var level = pkt.ReadByte();
-            pkt.ReadArray(new Equipment().ToArray().Length);
-            return string.Format("{0} CharacterInfo: ID {1}, {2}, level {3}, {4} at {5},{6}",
-                pkt.HexOpCode, id, name, level, pkt.ReadString(12), pkt.ReadUInt(), pkt.ReadUInt());
+            var equipment = string.Join(" ", Enumerable.Range(0, 20).Select(i => pkt.ReadUShort()).ToArray());
+            return string.Format("{0} CharacterInfo: ID {1}, {2}, level {3}, equipment {4}, {5} at {6},{7}",
+                pkt.HexOpCode, id, name, level, equipment, pkt.ReadString(12), pkt.ReadUInt(), pkt.ReadUInt());
         }
     }
 }
