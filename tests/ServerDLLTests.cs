@@ -42,7 +42,8 @@ namespace Tests
         {
             var listener = new Listener("127.0.0.1", FreePort(), 1024, 10, 5);
             string atServer = null, atClient = null;
-            listener.ClientAccepted += cln => cln.BeginReceive();
+            Client accepted = null;
+            listener.ClientAccepted += cln => { accepted = cln; cln.BeginReceive(); };
             listener.ClientPacketReceived += (cln, pkt) => { atServer = Converter.GetString(pkt.ToArray(), pkt.Length); cln.Send("pong"); };
             var disconnected = 0;
             listener.ClientDisconnected += cln => disconnected++;
@@ -56,6 +57,14 @@ namespace Tests
 
             client.Disconnect();
             Assert.True(WaitUntil(() => disconnected == 1 && listener.ClientList.Count == 0));
+
+            // A peer that resets the connection still has its socket closed at the listener.
+            var reset = Connect(listener, pkt => { });
+            Assert.True(WaitUntil(() => listener.ClientList.Count == 1));
+            reset.SocketC.LingerState = new LingerOption(true, 0);
+            reset.SocketC.Close();
+            Assert.True(WaitUntil(() => disconnected == 2));
+            Assert.True(accepted.SocketC.SafeHandle.IsClosed);
             listener.Stop();
         }
 
@@ -63,6 +72,7 @@ namespace Tests
         public void Listener_RefusesClientsPastCapacity_DropsThemOnStop_AndRestarts()
         {
             var listener = new Listener("127.0.0.1", FreePort(), 1024, 10, 1);
+            listener.SetBufferSize(2048);
             listener.Listen();
             var first = Connect(listener, pkt => { });
             var second = Connect(listener, pkt => { });
@@ -73,6 +83,7 @@ namespace Tests
             Assert.True(WaitUntil(() => secondDropped));
             Assert.False(firstDropped);
             Assert.Equal(1, listener.ClientList.Count);
+            Assert.Equal(2048, listener.ClientList.ToList()[0].BufferSize);
 
             listener.Stop();
             Assert.True(WaitUntil(() => firstDropped));
@@ -82,6 +93,22 @@ namespace Tests
             listener.Restart();
             Assert.True(new Client(1024).Connect("127.0.0.1", listener.Port));
             listener.Stop();
+        }
+
+        [Fact]
+        public void Clients_StayWhole_WhenClientsComeAndGoOnSeveralThreads()
+        {
+            var list = new Clients();
+            System.Threading.Tasks.Parallel.For(0, 8, t =>
+            {
+                var cln = new Client(1024);
+                for (int i = 0; i < 20000; i++)
+                {
+                    list.Add(cln);
+                    list.Remove(cln);
+                }
+            });
+            Assert.Equal(0, list.Count);
         }
 
         [Fact]

@@ -107,7 +107,8 @@ namespace ServerDLL
                 OnPacketReceived(new Packet(this.buffer, received));
 
                 this.buffer = new byte[this.BufferSize];
-                this.SocketC.BeginReceive(buffer, 0, this.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
+                if (this.IsReceive)
+                    this.SocketC.BeginReceive(buffer, 0, this.BufferSize, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
             }
             catch (SocketException ex)
             {
@@ -120,8 +121,8 @@ namespace ServerDLL
             }
         }
         /// <summary>
-        /// Disconnected is always raised, even when the socket was already down or Shutdown threw,
-        /// so the owning list still removes the client.
+        /// The socket is closed and Disconnected is raised even when the socket was already down
+        /// or Shutdown threw, so the owning list still removes the client.
         /// </summary>
         public void Disconnect()
         {
@@ -131,17 +132,18 @@ namespace ServerDLL
                 {
                     this.IsReceive = false;
                     this.SocketC.Shutdown(SocketShutdown.Both);
-                    this.SocketC.Close();
                 }
                 else
                     Log.WriteLine(MSG.CLT_DISC);
             }
             catch { }
+            this.SocketC.Close();
 
             OnDisconnected();
         }
         /// <summary>
-        /// Clears only the flag; a receive already started stays pending on the socket.
+        /// Clears only the flag; a receive already started stays pending on the socket, and its
+        /// callback starts no other.
         /// </summary>
         public void EndReceive()
         {

@@ -42,15 +42,18 @@ namespace ServerDLL
         {
             cln.PacketReceived += Client_PacketReceived;
             cln.Disconnected += Client_Disconnected;
-            this.clientList.Add(cln);
+            lock (this.clientList)
+                this.clientList.Add(cln);
         }
         public void Remove(Client cln)
         {
-            this.clientList.Remove(cln);
+            lock (this.clientList)
+                this.clientList.Remove(cln);
         }
         public Client Find(Predicate<Client> match)
         {
-            return this.clientList.Find(match);
+            lock (this.clientList)
+                return this.clientList.Find(match);
         }
         /// <summary>
         /// Lookups return the first match or null; several clients from one IP make the string
@@ -58,15 +61,15 @@ namespace ServerDLL
         /// </summary>
         public Client this[Socket sck]
         {
-            get { return this.clientList.Find(x => x.SocketC == sck); }
+            get { return this.Find(x => x.SocketC == sck); }
         }
         public Client this[string ip]
         {
-            get { return this.clientList.Find(x => x.IpAddress == ip); }
+            get { return this.Find(x => x.IpAddress == ip); }
         }
         public Client this[Guid uid]
         {
-            get { return this.clientList.Find(x => x.UID == uid); }
+            get { return this.Find(x => x.UID == uid); }
         }
         /// <summary>
         /// Only affects buffers allocated after this call; a receive already pending keeps its old
@@ -74,14 +77,15 @@ namespace ServerDLL
         /// </summary>
         public void SetBufferSize(int buffSize)
         {
-            foreach (var c in this.clientList)
+            foreach (var c in this.ToList())
             {
                 c.BufferSize = buffSize;
             }
         }
         public Client[] ToList()
         {
-            return clientList.ToArray();
+            lock (this.clientList)
+                return clientList.ToArray();
         }
 
         /// <summary>
@@ -90,7 +94,7 @@ namespace ServerDLL
         /// </summary>
         public void Dispose()
         {
-            var arr = clientList.ToArray();
+            var arr = this.ToList();
             foreach (Client cln in arr)
             {
                 cln.Disconnect();

@@ -52,11 +52,19 @@ namespace ServerDLL
             this.ClientList.ClientDisconnected += ClientList_ClientDisconnected;
 
             this.listenSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            // IPAddress.Parse throws on a host name; IpAddress must be a literal IPv4 address to
-            // match InterNetwork.
-            IPAddress ip = IPAddress.Parse(this.IpAddress);
-            ushort port = this.Port;
-            this.listenSocket.Bind(new IPEndPoint(ip, port));
+            try
+            {
+                // IPAddress.Parse throws on a host name; IpAddress must be a literal IPv4 address
+                // to match InterNetwork.
+                IPAddress ip = IPAddress.Parse(this.IpAddress);
+                ushort port = this.Port;
+                this.listenSocket.Bind(new IPEndPoint(ip, port));
+            }
+            catch
+            {
+                this.listenSocket.Close();
+                throw;
+            }
         }
 
         public void Listen()
@@ -68,7 +76,7 @@ namespace ServerDLL
             // ClientCapacity.
             this.listenSocket.Listen(this.QueueCapacity);
             this.IsListening = true;
-            this.listenSocket.BeginAccept(new AsyncCallback(SocketAcceptedCallback), null);
+            this.listenSocket.BeginAccept(new AsyncCallback(SocketAcceptedCallback), this.listenSocket);
 
             OnSessionBegan();
         }
@@ -97,15 +105,16 @@ namespace ServerDLL
         /// </summary>
         public void SetBufferSize(int buffSize)
         {
-            this.ClientList.SetBufferSize(buffSize);
+            if (this.ClientList != null)
+                this.ClientList.SetBufferSize(buffSize);
             this.BufferSize = buffSize;
         }
         
         private void SocketAcceptedCallback(IAsyncResult iar)
         {
             // Closing the listen socket completes the pending accept, and returning here ends the
-            // accept loop.
-            if (!this.IsListening)
+            // accept loop, also when a restart has opened a new socket since.
+            if (!this.IsListening || iar.AsyncState != this.listenSocket)
             {
                 // ** This is probably the Socket.Close() flag
                 Log.WriteLine("Is not accepting clients");
@@ -141,7 +150,7 @@ namespace ServerDLL
 
             // Re-arms accept after every outcome, including errors, so one bad connection does not
             // stop the listener.
-            this.listenSocket.BeginAccept(new AsyncCallback(SocketAcceptedCallback), null);
+            this.listenSocket.BeginAccept(new AsyncCallback(SocketAcceptedCallback), this.listenSocket);
         }
 
         #region Client

@@ -152,7 +152,8 @@ namespace ServerDLL
 
         #region Methods - Read
         /// <summary>
-        /// Zero bytes are dropped, undoing the padding from WriteString(s, len).
+        /// Zero bytes are dropped, undoing the padding from WriteString(s, len), and so is the end
+        /// of the data, which ReadChar gives as char.MaxValue.
         /// </summary>
         public string ReadString(int len)
         {
@@ -161,7 +162,7 @@ namespace ServerDLL
             for (int i = 0; i < len; i++)
             {
                 c = ReadChar();
-                if (c != (char)0)
+                if (c != (char)0 && c != char.MaxValue)
                     ret += c;
             }
             return ret;
