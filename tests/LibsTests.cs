@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -50,8 +51,16 @@ namespace Tests
                 conn.Open();
                 new MySqlCommand("CREATE OR REPLACE FUNCTION fEcho(v VARCHAR(16)) RETURNS VARCHAR(16) DETERMINISTIC RETURN CONCAT(v, '!')", conn).ExecuteNonQuery();
             }
+            // A call that the database refuses returns false and leaves the connection free.
+            var db = Db();
             object result;
-            Assert.True(Db().TryExecuteFunction(out result, SQLType.String, "fEcho", "v", "hi"));
+            Dictionary<string, string> row;
+            Dictionary<string, string>[] rows;
+            Assert.False(db.TryGetRow(out row, "pGetChar", "userID", 1));
+            Assert.False(db.TryGetRows(out rows, "pGetChars"));
+            Assert.False(db.TryExecuteProcedure("pDeleteChar"));
+            Assert.False(db.TryExecuteFunction(out result, SQLType.String, "fEcho"));
+            Assert.True(db.TryExecuteFunction(out result, SQLType.String, "fEcho", "v", "hi"));
             Assert.Equal("hi!", result);
 
             Character character;

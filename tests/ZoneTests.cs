@@ -204,9 +204,13 @@ namespace Tests
         {
             var port = this.StartZone(11, 10);
             ConcurrentQueue<string> seen;
-            Connect(port, out seen).Send((COPCode)0x2020, new Packet());
+            var client = Connect(port, out seen);
+            for (int i = 0; i < 20; i++)
+                client.Send((COPCode)(0x2020 + i), new Packet());
 
-            this.WaitFor("Invalid packet 0x2020 received from 127.0.0.1:");
+            // Packets sent in quick succession, often in one read, are each decrypted in turn.
+            this.WaitFor("Invalid packet 0x2033 received from 127.0.0.1:");
+            Assert.Equal(Enumerable.Range(0x2020, 20).Select(Tool.ToHexString), this.Output().Split("Invalid packet ").Skip(1).Select(line => line.Substring(0, 6)));
         }
 
         [Fact]

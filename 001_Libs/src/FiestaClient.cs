@@ -1,4 +1,5 @@
 using ServerDLL;
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -14,6 +15,7 @@ namespace Libs
         public string Username;
         public bool IsAuthenticated;
         private TaskFactory methodQueue;
+        private byte[] received = new byte[0];
 
         public delegate void FiestaClientDisconnected(FiestaClient cln);
         public delegate void FiestaClientPacketReceived(FiestaClient cln, FiestaPacket pkt);
@@ -24,7 +26,7 @@ namespace Libs
 
         public FiestaClient(Client cln, int buffSize) : base(cln.SocketC, buffSize)
         {
-            methodQueue = new TaskFactory();
+            methodQueue = new TaskFactory(new ConcurrentExclusiveSchedulerPair().ExclusiveScheduler);
             UID = cln.UID;
             Tag = cln.Tag;
             IsReceive = cln.IsReceive;
@@ -55,28 +57,35 @@ namespace Libs
 
         private void Base_PacketReceived(Client cln, Packet pkt)
         {
-            // Each packet is processed on its own task, so handlers may run concurrently and in no
-            // guaranteed order.
+            // Reads are processed one at a time and in order, as the decryptor's position carries on
+            // from one packet to the next. A read may hold several packets, or part of one.
             methodQueue.StartNew(() =>
             {
-                if (Decryptor == null)
+                received = received.Concat(pkt.ToArray()).ToArray();
+                int len;
+                while (received.Length > 2 && received.Length >= (len = (received[0] == 0) ? 3 + BitConverter.ToUInt16(received, 1) : 1 + received[0]))
                 {
-                    Disconnect();
-                    return;
+                    Packet frame = new Packet(received.Take(len).ToArray());
+                    received = received.Skip(len).ToArray();
+                    if (Decryptor == null)
+                    {
+                        Disconnect();
+                        return;
+                    }
+                    FiestaPacket pktDecrypt = new FiestaPacket(frame);
+                    if (!pktDecrypt.IsValid)
+                    {
+                        Disconnect();
+                        return;
+                    }
+                    // The decrypted buffer excludes the length prefix, which FiestaPacket has
+                    // already stripped.
+                    byte[] buf = ((Packet)pktDecrypt).ToArray();
+                    Decryptor.Decrypt(buf);
+                    pktDecrypt = new FiestaPacket(buf);
+                    if (PacketReceived != null)
+                        PacketReceived(this, pktDecrypt);
                 }
-                FiestaPacket pktDecrypt = new FiestaPacket(pkt);
-                if (!pktDecrypt.IsValid)
-                {
-                    Disconnect();
-                    return;
-                }
-                // The decrypted buffer excludes the length prefix, which FiestaPacket has already
-                // stripped.
-                byte[] buf = ((Packet)pktDecrypt).ToArray();
-                Decryptor.Decrypt(buf);
-                pktDecrypt = new FiestaPacket(buf);
-                if (PacketReceived != null)
-                    PacketReceived(this, pktDecrypt);
             });
         }
 

@@ -121,8 +121,8 @@ namespace Libs
             // The opcode holds the header in its top six bits and the type in its low ten.
             // Example: 0x0C05 gives Header 3.
             get { return (byte)(OpCode / 1024); }
-            // Rebuilding from Type keeps only its low byte, so any type bits 8-9 are dropped.
-            set { OpCode = (ushort)(this.Type + (value * 1024)); }
+            // Rebuilding keeps the opcode's low ten bits, the whole type.
+            set { OpCode = (ushort)((OpCode % 1024) + (value * 1024)); }
         }
 
         public byte Type

@@ -32,7 +32,7 @@ namespace Libs
 
                 return true;
             }
-            catch (KeyNotFoundException)
+            catch (KeyNotFoundException) when (!methods.ContainsKey(pkt.Header))
             {
                 return false;
             }

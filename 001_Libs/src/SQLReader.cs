@@ -7,7 +7,7 @@ namespace Libs
 {
     /// <summary>
     /// Each public call opens the shared connection, runs one stored procedure and closes it again,
-    /// so calls are not meant to overlap on one instance.
+    /// also when the database refuses the call, so calls are not meant to overlap on one instance.
     /// </summary>
     public class SQLReader
     {
@@ -65,25 +65,33 @@ namespace Libs
             if (!Connect())
                 return false;
 
-            using (MySqlCommand command = new MySqlCommand(name, conn))
+            try
             {
-                command.CommandType = System.Data.CommandType.StoredProcedure;
-                row = new Dictionary<string, string>();
-
-                AddParameters(command, args);
-
-                using (var reader = command.ExecuteReader())
+                using (MySqlCommand command = new MySqlCommand(name, conn))
                 {
-                    if (reader.Read())
+                    command.CommandType = System.Data.CommandType.StoredProcedure;
+                    row = new Dictionary<string, string>();
+
+                    AddParameters(command, args);
+
+                    using (var reader = command.ExecuteReader())
                     {
-                        for (int i = 0; i < reader.FieldCount; i++)
+                        if (reader.Read())
                         {
-                            string propName = reader.GetName(i);
-                            string propValue = reader.GetValue(i).ToString();
-                            row[propName] = propValue;
+                            for (int i = 0; i < reader.FieldCount; i++)
+                            {
+                                string propName = reader.GetName(i);
+                                string propValue = reader.GetValue(i).ToString();
+                                row[propName] = propValue;
+                            }
                         }
                     }
                 }
+            }
+            catch (Exception)
+            {
+                Disconnect();
+                return false;
             }
             // The return value reflects whether closing succeeded, not whether a row was found.
             return Disconnect();
@@ -98,28 +106,36 @@ namespace Libs
             if (!Connect())
                 return false;
 
-            using (MySqlCommand command = new MySqlCommand(name, conn))
+            try
             {
-                command.CommandType = System.Data.CommandType.StoredProcedure;
-                List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
-
-                AddParameters(command, args);
-
-                using (var reader = command.ExecuteReader())
+                using (MySqlCommand command = new MySqlCommand(name, conn))
                 {
-                    while (reader.Read())
+                    command.CommandType = System.Data.CommandType.StoredProcedure;
+                    List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
+
+                    AddParameters(command, args);
+
+                    using (var reader = command.ExecuteReader())
                     {
-                        Dictionary<string, string> row = new Dictionary<string, string>();
-                        for (int i = 0; i < reader.FieldCount; i++)
+                        while (reader.Read())
                         {
-                            string propName = reader.GetName(i);
-                            string propValue = reader.GetValue(i).ToString();
-                            row[propName] = propValue;
+                            Dictionary<string, string> row = new Dictionary<string, string>();
+                            for (int i = 0; i < reader.FieldCount; i++)
+                            {
+                                string propName = reader.GetName(i);
+                                string propValue = reader.GetValue(i).ToString();
+                                row[propName] = propValue;
+                            }
+                            rows.Add(row);
                         }
-                        rows.Add(row);
                     }
+                    rowsOut = rows.ToArray();
                 }
-                rowsOut = rows.ToArray();
+            }
+            catch (Exception)
+            {
+                Disconnect();
+                return false;
             }
             return Disconnect();
         }
@@ -129,13 +145,21 @@ namespace Libs
             if (!Connect())
                 return false;
 
-            using (MySqlCommand command = new MySqlCommand(name, conn))
+            try
             {
-                command.CommandType = System.Data.CommandType.StoredProcedure;
+                using (MySqlCommand command = new MySqlCommand(name, conn))
+                {
+                    command.CommandType = System.Data.CommandType.StoredProcedure;
 
-                AddParameters(command, args);
+                    AddParameters(command, args);
 
-                command.ExecuteNonQuery();
+                    command.ExecuteNonQuery();
+                }
+            }
+            catch (Exception)
+            {
+                Disconnect();
+                return false;
             }
             return Disconnect();
         }
@@ -150,20 +174,28 @@ namespace Libs
             if (!Connect())
                 return false;
 
-            using (MySqlCommand command = new MySqlCommand(name, conn))
+            try
             {
-                command.CommandType = System.Data.CommandType.StoredProcedure;
+                using (MySqlCommand command = new MySqlCommand(name, conn))
+                {
+                    command.CommandType = System.Data.CommandType.StoredProcedure;
 
-                AddParameters(command, args);
+                    AddParameters(command, args);
 
-                // The result is read back from a ReturnValue parameter; ExecuteScalar's own return
-                // is discarded.
-                command.Parameters.Add("@result", (MySqlDbType)Enum.Parse(typeof(MySqlDbType), typeStr));
-                command.Parameters["@result"].Direction = System.Data.ParameterDirection.ReturnValue;
+                    // The result is read back from a ReturnValue parameter; ExecuteScalar's own return
+                    // is discarded.
+                    command.Parameters.Add("@result", (MySqlDbType)Enum.Parse(typeof(MySqlDbType), typeStr));
+                    command.Parameters["@result"].Direction = System.Data.ParameterDirection.ReturnValue;
 
-                command.ExecuteScalar();
+                    command.ExecuteScalar();
 
-                result = command.Parameters["@result"].Value;
+                    result = command.Parameters["@result"].Value;
+                }
+            }
+            catch (Exception)
+            {
+                Disconnect();
+                return false;
             }
             return Disconnect();
         }
