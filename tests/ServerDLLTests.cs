@@ -76,17 +76,15 @@ namespace Tests
             listener.Listen();
             var first = Connect(listener, pkt => { });
             var second = Connect(listener, pkt => { });
-            bool firstDropped = false, secondDropped = false;
-            first.Disconnected += cln => firstDropped = true;
-            second.Disconnected += cln => secondDropped = true;
 
-            Assert.True(WaitUntil(() => secondDropped));
-            Assert.False(firstDropped);
+            // A dropped client closes its socket, even when it is dropped before anything listens.
+            Assert.True(WaitUntil(() => second.SocketC.SafeHandle.IsClosed));
+            Assert.False(first.SocketC.SafeHandle.IsClosed);
             Assert.Equal(1, listener.ClientList.Count);
             Assert.Equal(2048, listener.ClientList.ToList()[0].BufferSize);
 
             listener.Stop();
-            Assert.True(WaitUntil(() => firstDropped));
+            Assert.True(WaitUntil(() => first.SocketC.SafeHandle.IsClosed));
             Assert.False(new Client(1024).Connect("127.0.0.1", listener.Port));
 
             listener.Listen();

@@ -133,6 +133,7 @@ namespace Tests
             zone.StandardInput.Close();
 
             Assert.True(zone.WaitForExit(10000));
+            zone.WaitForExit(); // and for the last of what it printed
             Assert.True(ServerDLLTests.WaitUntil(() => seen.Contains("dropped")));
             Assert.Equal(2, text().Split("Unknown command").Length);
             Assert.Contains("Stopped listening for zone clients on " + port, text());
@@ -172,17 +173,19 @@ namespace Tests
         }
 
         [Fact]
-        public void Login_WithAnUnknownSessionOrAnotherName_DropsTheClient()
+        public void Login_WithAnUnknownSessionOrAnotherName_OrNoStoredCharacter_DropsTheClient()
         {
             var port = this.StartZone(8, 10);
+            LibsTests.Db().DeleteCharacter(43, 1);
             this.world.Transfer(43, "user43", "Bob", 778);
             Assert.True(ServerDLLTests.WaitUntil(() => TransferCharacters.In[778] != null));
 
-            ConcurrentQueue<string> unknown, other;
+            ConcurrentQueue<string> unknown, other, unstored;
             Connect(port, out unknown).SendVerification(779, "Bob");
             Connect(port, out other).SendVerification(778, "Eve");
+            Connect(port, out unstored).SendVerification(778, "Bob");
 
-            Assert.True(ServerDLLTests.WaitUntil(() => unknown.Contains("dropped") && other.Contains("dropped")));
+            Assert.True(ServerDLLTests.WaitUntil(() => unknown.Contains("dropped") && other.Contains("dropped") && unstored.Contains("dropped")));
             Assert.Equal(3, this.Output().Split("Invalid world session ID").Length);
         }
 
@@ -228,8 +231,9 @@ namespace Tests
             Assert.Equal(new[] { "0x0807" }, first);
             Assert.Equal(new[] { "dropped" }, second);
 
+            var left = this.Output().Split("has disconnected").Length;
             client.Disconnect();
-            this.WaitFor("has disconnected");
+            Assert.True(ServerDLLTests.WaitUntil(() => this.Output().Split("has disconnected").Length > left));
             Assert.NotNull(Connect(port, out third).Encryptor);
         }
     }

@@ -32,7 +32,7 @@ namespace Zone
             }
 
 
-            var success = CharacterDB.In.TryGetCharacter(out character, charInfo.AccountID, charInfo.Name);
+            var success = CharacterDB.In.TryGetCharacter(out character, charInfo.AccountID, charInfo.Name) && character != null;
             if (success)
                 success = CharacterDB.In.TryGetEquipment(character);
 
@@ -50,7 +50,10 @@ namespace Zone
 
 
             if (!success)
+            {
+                cln.Disconnect();
                 return;
+            }
             cln.Username = charInfo.Username;
             cln.AccountID = charInfo.AccountID;
 
