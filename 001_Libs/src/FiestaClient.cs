@@ -61,17 +61,17 @@ namespace Libs
             // from one packet to the next. A read may hold several packets, or part of one.
             methodQueue.StartNew(() =>
             {
+                if (Decryptor == null)
+                {
+                    Disconnect();
+                    return;
+                }
                 received = received.Concat(pkt.ToArray()).ToArray();
                 int len;
                 while (received.Length > 2 && received.Length >= (len = (received[0] == 0) ? 3 + BitConverter.ToUInt16(received, 1) : 1 + received[0]))
                 {
                     Packet frame = new Packet(received.Take(len).ToArray());
                     received = received.Skip(len).ToArray();
-                    if (Decryptor == null)
-                    {
-                        Disconnect();
-                        return;
-                    }
                     FiestaPacket pktDecrypt = new FiestaPacket(frame);
                     if (!pktDecrypt.IsValid)
                     {
