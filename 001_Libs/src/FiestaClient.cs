@@ -57,8 +57,8 @@ namespace Libs
 
         private void Base_PacketReceived(Client cln, Packet pkt)
         {
-            // Reads are processed one at a time and in order, as the decryptor's position carries on
-            // from one packet to the next. A read may hold several packets, or part of one.
+            // Reads are processed one at a time and in order, as the decryptor's position carries
+            // on from one packet to the next. A read may hold several packets, or part of one.
             methodQueue.StartNew(() =>
             {
                 if (Decryptor == null)

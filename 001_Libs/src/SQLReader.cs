@@ -182,8 +182,8 @@ namespace Libs
 
                     AddParameters(command, args);
 
-                    // The result is read back from a ReturnValue parameter; ExecuteScalar's own return
-                    // is discarded.
+                    // The result is read back from a ReturnValue parameter; ExecuteScalar's own
+                    // return is discarded.
                     command.Parameters.Add("@result", (MySqlDbType)Enum.Parse(typeof(MySqlDbType), typeStr));
                     command.Parameters["@result"].Direction = System.Data.ParameterDirection.ReturnValue;
 
