@@ -9,7 +9,7 @@ if ! command -v mariadbd >/dev/null; then
     DEBIAN_FRONTEND=noninteractive apt-get install -y -q mariadb-server
 fi
 mariadb -e "SELECT 1" >/dev/null 2>&1 || service mariadb start
-mariadb < 001_Libs/sql/Characters.sql
+mariadb < Libs/sql/Characters.sql
 mariadb -e "CREATE USER IF NOT EXISTS 'zone'@'127.0.0.1' IDENTIFIED BY 'zone';
     GRANT ALL ON Characters.* TO 'zone'@'127.0.0.1';"
 
