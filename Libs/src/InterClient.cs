@@ -14,13 +14,13 @@ namespace Libs
         public delegate void InterClientConnected(InterClient sender);
         public delegate void InterClientConnectFail(InterClient sender);
         public delegate void InterClientDisconnected(InterClient sender);
-        public delegate void LoginConnectionAuthenticated(InterClient sender);
+        public delegate void InterClientAuthenticated(InterClient sender);
         public delegate void InterClientPacketReceived(InterClient sender, InterPacket pkt);
 
         public new event InterClientConnected Connected;
         public new event InterClientConnectFail ConnectionFailed;
         public new event InterClientDisconnected Disconnected;
-        public event LoginConnectionAuthenticated Authenticated;
+        public event InterClientAuthenticated Authenticated;
         public new event InterClientPacketReceived PacketReceived;
 
         public bool IsAuthenticated

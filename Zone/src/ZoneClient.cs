@@ -13,9 +13,9 @@ namespace Zone
 
         #region Events
 
-        public delegate void WorldClientDisconnected(ZoneClient cln);
+        public delegate void ZoneClientDisconnected(ZoneClient cln);
 
-        public delegate void WorldClientPacketReceived(ZoneClient cln, FiestaPacket pkt);
+        public delegate void ZoneClientPacketReceived(ZoneClient cln, FiestaPacket pkt);
         #endregion
         #endregion
         #region Constructors
@@ -31,15 +31,15 @@ namespace Zone
 
         #region Event
 
-        private event WorldClientDisconnected _Disconnected;
-        public event WorldClientDisconnected Disconnected
+        private event ZoneClientDisconnected _Disconnected;
+        public event ZoneClientDisconnected Disconnected
         {
             add { _Disconnected += value; }
             remove { _Disconnected -= value; }
         }
 
-        private event WorldClientPacketReceived _PacketReceived;
-        public event WorldClientPacketReceived PacketReceived
+        private event ZoneClientPacketReceived _PacketReceived;
+        public event ZoneClientPacketReceived PacketReceived
         {
             add { _PacketReceived += value; }
             remove { _PacketReceived -= value; }
