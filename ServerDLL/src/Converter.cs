@@ -12,18 +12,14 @@ namespace ServerDLL
     {
         public static byte[] GetBytes(string content)
         {
-            byte[] arrBytes = Encoding.UTF8.GetBytes(content); // for all characters
-            return arrBytes;
+            return Encoding.UTF8.GetBytes(content); // for all characters
         }
         /// <summary>
         /// Decodes only the first length bytes, e.g. length 5 of a 1024-byte receive buffer.
         /// </summary>
         public static string GetString(byte[] buf, int length)
         {
-            StringBuilder sb = new StringBuilder();
-            sb.Append(Encoding.UTF8.GetString(buf, 0, length)); // for all characters
-
-            return sb.ToString();
+            return Encoding.UTF8.GetString(buf, 0, length); // for all characters
         }
     }
 }

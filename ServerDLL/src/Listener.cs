@@ -57,8 +57,7 @@ namespace ServerDLL
                 // IPAddress.Parse throws on a host name; IpAddress must be a literal IPv4 address
                 // to match InterNetwork.
                 IPAddress ip = IPAddress.Parse(this.IpAddress);
-                ushort port = this.Port;
-                this.listenSocket.Bind(new IPEndPoint(ip, port));
+                this.listenSocket.Bind(new IPEndPoint(ip, this.Port));
             }
             catch
             {

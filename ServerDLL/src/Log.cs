@@ -18,8 +18,7 @@ namespace ServerDLL
         /// </summary>
         public static void Print(string cont, params object[] arg)
         {
-            string text = FormatText(cont);
-            Console.WriteLine(text, arg);
+            Console.WriteLine(FormatText(cont), arg);
         }
 
         public static void WriteLine(string cont)
@@ -33,17 +32,12 @@ namespace ServerDLL
         /// </summary>
         public static void Write(string cont)
         {
-            string FILEPATH = "Log/";
-            string text = FormatText(cont);
-
-            WriteToFile(FILEPATH, text);
+            WriteToFile("Log/", FormatText(cont));
         }
 
-        private static string FormatText(string cont, string method = "")
+        private static string FormatText(string cont)
         {
-            string dt = "[" + DateTime.Now.ToShortTimeString() + "] ";
-            string text = dt + cont;
-            return text;
+            return "[" + DateTime.Now.ToShortTimeString() + "] " + cont;
         }
 
         /// <summary>
@@ -52,16 +46,13 @@ namespace ServerDLL
         /// </summary>
         private static void WriteToFile(string path, string content)
         {
-            string FILENAME;
             string dt = DateTime.Now.ToShortDateString().Replace(@"/", "_");
-            FILENAME = String.Format("Log_{0}.txt", dt);
-            string PATH;
-            PATH = String.Format("{0}{1}", path, FILENAME);
+            string fileName = String.Format("Log_{0}.txt", dt);
 
             try
             {
                 // Write failures are swallowed, so logging never throws into socket callbacks.
-                File.AppendAllText(PATH, content);
+                File.AppendAllText(path + fileName, content);
             }
             catch (Exception) { }
         }

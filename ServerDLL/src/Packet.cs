@@ -64,16 +64,13 @@ namespace ServerDLL
         /// </summary>
         public void WriteHex(string hexs)
         {
-            var spstr = hexs.Split(' ');
-            byte[] parsed_array = new byte[spstr.Length];
+            var tokens = hexs.Split(' ');
+            byte[] bytes = new byte[tokens.Length];
 
-            for (int i = 0; i < parsed_array.Length; i++)
-            {
-                var aux = int.Parse(spstr[i], System.Globalization.NumberStyles.HexNumber).ToString();
-                parsed_array[i] = byte.Parse(aux);
-            }
+            for (int i = 0; i < bytes.Length; i++)
+                bytes[i] = byte.Parse(tokens[i], NumberStyles.HexNumber);
 
-            Write(parsed_array);
+            Write(bytes);
         }
 
         public void WriteByte(byte b)

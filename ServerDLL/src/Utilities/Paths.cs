@@ -12,8 +12,7 @@ namespace ServerDLL.Utilities
         public static string GetCurrent()
         {
             string executable = Assembly.GetExecutingAssembly().Location;
-            string path = Path.GetDirectoryName(executable) + Path.DirectorySeparatorChar;
-            return path;
+            return Path.GetDirectoryName(executable) + Path.DirectorySeparatorChar;
         }
     }
 }
