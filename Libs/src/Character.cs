@@ -37,7 +37,7 @@ namespace Libs
         {
             // Bit 0 is always set, Class occupies bits 2-6 and Gender bit 7. Example: Class 3,
             // Gender 1 gives 1+12+128 = 141.
-            get { return (byte)((1 + (Class << 2) + (Gender << 7))); }
+            get { return (byte)(1 + (Class << 2) + (Gender << 7)); }
             set
             {
                 // Bit 0 is dropped when decoding, and Class above 31 does not round-trip.
@@ -84,9 +84,9 @@ namespace Libs
             pkt.WriteByte(HairColor);
             pkt.WriteByte(Face);
             pkt.Write(Equipments.ToArray());
-            pkt.WriteByte((byte)1);
-            pkt.WriteByte((byte)0);
-            pkt.WriteByte((byte)0xF0);
+            pkt.WriteByte(1);
+            pkt.WriteByte(0);
+            pkt.WriteByte(0xF0);
             pkt.Write((uint)255);
             pkt.WriteString(Map, 12);
             pkt.Write(MapX);
@@ -94,9 +94,9 @@ namespace Libs
             pkt.WriteByte(MapD);
             pkt.Write((uint)4527752);
             pkt.Write((uint)100);
-            pkt.WriteByte((byte)0);
+            pkt.WriteByte(0);
             
-            pkt.WriteByte((byte)0x02);
+            pkt.WriteByte(0x02);
             pkt.Write((uint)0);
             return pkt.ToArray();
         }

@@ -59,7 +59,7 @@ namespace Libs
                     this.IsValid = false;
                     return;
                 }
-                this.Write(buf, 1, (int)bufLen);
+                this.Write(buf, 1, bufLen);
             }
             
             // Reading starts past the two-byte opcode.
@@ -116,7 +116,7 @@ namespace Libs
             }
         }
 
-        public Byte Header
+        public byte Header
         {
             // The opcode holds the header in its top six bits and the type in its low ten.
             // Example: 0x0C05 gives Header 3.

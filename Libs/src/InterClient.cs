@@ -31,7 +31,7 @@ namespace Libs
                 isAuthenticated = value;
                 // Authenticated fires on every assignment of true, including repeats, and never on
                 // false.
-                if (value == true && Authenticated != null)
+                if (value && Authenticated != null)
                     Authenticated(this);
             }
         }

@@ -34,11 +34,8 @@ namespace Libs
                 IsValid = false;
                 return;
             }
-            var realLen = len - 1;
-            byte[] realBuf = new byte[realLen];
             Header = (InterHeader)buf[0];
-            Array.Copy(buf, 1, realBuf, 0, realLen);
-            Write(realBuf);
+            Write(buf, 1, len - 1);
             // Position is reset so reads start at the payload's first byte.
             SetPosition(0);
             IsValid = true;

@@ -169,7 +169,6 @@ namespace Libs
         /// </summary>
         public bool TryExecuteFunction(out object result, SQLType type, string name, params object[] args)
         {
-            string typeStr = type.ToString();
             result = null;
             if (!Connect())
                 return false;
@@ -184,7 +183,7 @@ namespace Libs
 
                     // The result is read back from a ReturnValue parameter; ExecuteScalar's own
                     // return is discarded.
-                    command.Parameters.Add("@result", (MySqlDbType)Enum.Parse(typeof(MySqlDbType), typeStr));
+                    command.Parameters.Add("@result", (MySqlDbType)Enum.Parse(typeof(MySqlDbType), type.ToString()));
                     command.Parameters["@result"].Direction = System.Data.ParameterDirection.ReturnValue;
 
                     command.ExecuteScalar();

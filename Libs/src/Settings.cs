@@ -21,10 +21,8 @@ namespace Libs {
             if (!File.Exists(path))
                 Save(path);
 
-            string[] tmp = File.ReadAllLines(path);
-
-            foreach (string str in tmp) {
-                string[] vals = str.Split('=');
+            foreach (string line in File.ReadAllLines(path)) {
+                string[] vals = line.Split('=');
 
                 // Each line must be name=value with a name matching a public field, or this lookup
                 // or the index below fails.
@@ -42,7 +40,7 @@ namespace Libs {
                 object value = field.GetValue(this);
                 string name = field.Name;
 
-                if (name == "In") // Used for Server IPs
+                if (name == "In") // the static instance
                     continue;
 
                 data += name + "=" + value + Environment.NewLine;

@@ -45,7 +45,7 @@ namespace Libs {
         /// 0x03 and type 0x06 give 0x0C06.
         /// </summary>
         public static UInt16 GetOpCode(byte header, byte type) {
-            return (UInt16)((int)type + header * 1024);
+            return (UInt16)(type + header * 1024);
         }
 
         public static UInt16 RandomUInt16(Int16 min, UInt16 max) {
@@ -85,14 +85,11 @@ namespace Libs {
         public static byte[] ToBytes(string hexs) {
             // The input is single-space separated hex tokens, for example "0C 1B", which gives
             // {12, 27}. Values above FF make Byte.Parse throw.
-            string[] splitted = hexs.Split(' ');
-            byte[] data = new byte[splitted.Length];
+            string[] tokens = hexs.Split(' ');
+            byte[] data = new byte[tokens.Length];
 
-            for (int i = 0; i < data.Length; i++) {
-                string val = ParseInt(splitted[i]).ToString();
-
-                data[i] = Byte.Parse(val);
-            }
+            for (int i = 0; i < data.Length; i++)
+                data[i] = Byte.Parse(tokens[i], NumberStyles.HexNumber);
 
             return data;
         }
@@ -106,7 +103,7 @@ namespace Libs {
             string msg = String.Empty;
 
             for (int i = 0; i < data.Length; i++)
-                msg += (int)data[i] + " ";
+                msg += data[i] + " ";
 
             return msg;
         }

@@ -3,13 +3,10 @@ using System;
 namespace ServerDLL
 {
     /// <summary>
-    /// #MESSAGE WRITTEN DIRECTLY
+    /// Fixed texts used for exceptions and log entries.
     /// </summary>
     public static class MSG
     {
-        /// <summary>
-        /// Fixed texts used for exceptions and log entries.
-        /// </summary>
         public const string SYS_HEARTBEAT = "<SYS_HEART_BEAT>";
 
         public const string CLT_IS_RECEIVE      = "Is receiving";
