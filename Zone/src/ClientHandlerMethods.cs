@@ -63,7 +63,7 @@ namespace Zone
             WorldConnection.In.Send(wPkt);
 
             var zpkt = new FiestaPacket(SOPCode.CharacterInfo);
-            zpkt.Write((uint)character.ID);
+            zpkt.Write(character.ID);
             zpkt.WriteString(character.Name, 21);
             zpkt.WriteByte(character.Level);
             zpkt.Write(character.Equipments.ToArray());

@@ -8,9 +8,7 @@ namespace Zone
 {
     internal class TransferCharacter
     {
-        #region Static
-
-        #region Methods
+        #region Constructors
 
         public TransferCharacter(uint accID, string username, string charName, ushort sessID)
         {
@@ -19,8 +17,6 @@ namespace Zone
             AccountID = accID;
             Name = charName;
         }
-        #endregion
-
         #endregion
 
         public string Name;
@@ -35,10 +31,9 @@ namespace Zone
 
         #region Fields
 
-        #endregion
-        #endregion
-
         public static TransferCharacters In;
+        #endregion
+        #endregion
 
 
         #region Methods

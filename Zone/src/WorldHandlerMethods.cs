@@ -31,14 +31,12 @@ namespace Zone
                 return;
             }
 
-            var num = Info.In.ID;
-
             var response = new InterPacket(InterHeader.ServerInfo);
             response.WriteString(Info.In.ZoneIP, 16);
             response.Write(Info.In.ZonePort);
             conn.Send(response);
 
-            CIO.SetTitle("Zone [{0}]", num);
+            CIO.SetTitle("Zone [{0}]", Info.In.ID);
         }
 
         public static void StoreCharacterTransfer(InterClient conn, InterPacket pkt)
